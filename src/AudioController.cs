@@ -71,12 +71,12 @@ public class AudioController : MonoBehaviour
     public void ChangeMusic(string name)
     {
         newMusic = true;
+        nextMusic = name;
 
         // Requesting the track already playing starts no fade, but newMusic stays set until the
-        // next fade ends.
+        // next fade ends, which then restarts this track.
         if (music.name != name)
         {
-            nextMusic = name;
             StartCoroutine(StartFade(audioMixer, "groupVolume", 0.5f, 0));
         }
     }

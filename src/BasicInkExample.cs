@@ -429,7 +429,7 @@ public class BasicInkExample : MonoBehaviour {
 					}else if(GameObject.FindWithTag(temp[0]) != null){
 						GameObject EP = GameObject.FindWithTag(temp[0].Trim());
 						int cost;
-						int.TryParse(temp[1], out cost);
+						int.TryParse(temp.Length > 1 ? temp[1] : "", out cost);
 						if(EP.GetComponentInChildren<EnergyPool>().energyPool >= cost){
 							int buttonCount = buttonPanel.transform.childCount;
 							bool exists = false;
