@@ -166,16 +166,20 @@ public class Scene
 		string[] words = line.Trim().Split(' ', 2);
 		string arg = words.Length > 1 ? words[1].Trim() : "";
 		GameObject target = GameObject.Find(arg);
+		bool isNumber = float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float number);
 		switch (words[0])
 		{
 			case "esc": Player.Frame(Step, KeyCode.Escape); break;
 			case "key": Player.Frame(Step, KeyCode.Space); break;
 			case "scroll": ink.scrollWindow.GetComponent<ScrollRect>().verticalNormalizedPosition = 0f; break;
-			case "wait": Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+			case "wait":
+				if (!isNumber) return false;
+				Wait(number);
+				break;
 			case "music": case "effects":
 				Slider slider = GameObject.Find(words[0] == "music" ? "Music Volume" : "Effects Volume")?.GetComponent<Slider>();
-				if (slider == null) return false;
-				slider.value = float.Parse(arg, CultureInfo.InvariantCulture);
+				if (slider == null || !isNumber) return false;
+				slider.value = number;
 				break;
 			case "click": case "right": case "hover":
 				if (target == null) return false;

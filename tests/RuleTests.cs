@@ -13,11 +13,14 @@ public class RuleTests
 	[Fact]
 	public void AbilityChoicesNeedAShownAbilityAndTheirCost()
 	{
-		Scene scene = new Scene("rules.ink.json");
+		Scene scene = JobTests.Play(new Scene("rules.ink.json"), "scroll");
+		Assert.Contains("1. Walk", scene.Screen());
+		Assert.DoesNotContain("Free", scene.Screen());
 		scene.energyUI.AddAbility("social");
 		scene.energyUI.AddAbility("implant");
 		scene.energyUI.AddEnergy();
-		JobTests.Play(scene, "scroll");
+		scene.ink.RefreshButtons();
+		scene.Wait(0.1f);
 		Assert.Contains("Free [Psionic Button]", scene.Screen());
 		Assert.DoesNotContain("Lift", scene.Screen());
 		Assert.DoesNotContain("Push", scene.Screen());
