@@ -74,7 +74,7 @@ public class AudioController : MonoBehaviour
         nextMusic = name;
 
         // Requesting the track already playing starts no fade, but newMusic stays set until the
-        // next fade ends, which then restarts this track.
+        // next fade-out ends, which then restarts this track.
         if (music.name != name)
         {
             StartCoroutine(StartFade(audioMixer, "groupVolume", 0.5f, 0));
@@ -107,9 +107,10 @@ public class AudioController : MonoBehaviour
             //Waits for the next frame
             yield return null;
         }
-        // Runs after every fade, including the fade-in; newMusic is already cleared then, so the
-        // fade-in does not loop.
-        StartMusic();
+        // Runs after a fade-out only, so a request made during a fade-in does not restart the
+        // track that is fading in.
+        if (targetVolume == 0)
+            StartMusic();
     }
 
     //Plays the new background music for the level
@@ -129,6 +130,7 @@ public class AudioController : MonoBehaviour
             Stop(music.name);
             //Assigns next music clip
             music = Array.Find(sounds, sound => sound.name == nextMusic);
+            music.source.volume = musicVolume;
             Play(music.name);
             AssignMixer(music.source);
 

@@ -173,15 +173,12 @@ public class BasicInkExample : MonoBehaviour {
 			string temp = (string)value;
 			CheckLocation(temp);
 		});
-		// The observer runs before the field is updated, so inside it "timed" still holds the
-		// previous value. The roll speed is recomputed only when moving from one timed value to
-		// another, and it reads the old value.
+		// The field is set before the roll speed is recomputed, so SetRollSpeed reads the new value.
 		story.ObserveVariable("timed", (arg, value) =>{
 			if((int)value > 0){
 				scrollWindow.GetComponent<ScrollRect>().verticalNormalizedPosition = 0f;
-				if(timed > 0){
-					SetRollSpeed();
-				}
+				timed = (int)value;
+				SetRollSpeed();
 				// The next timed RefreshView drops its first batch of text and rolls an empty text
 				// instead (see removeFirst in RefreshView).
 				removeFirst = 1;

@@ -48,9 +48,9 @@ public class JobTests
 		Scene scene = Play(new Scene(), TitleMenu.Concat(new[] { "1", "wait 1.6" }).ToArray());
 		Assert.Contains("Rain drums", scene.Screen());
 		Assert.DoesNotContain("A chip behind", scene.Screen());
-		Play(scene, "wait 2");
+		Play(scene, "wait 3.5");
 		Assert.Contains("A chip behind", scene.Screen());
-		Play(scene, "wait 2.5");
+		Play(scene, "wait 3");
 		Assert.DoesNotContain("Rain drums", scene.Screen());
 		Assert.Contains("The capsule door", scene.Screen());
 		Play(scene, "1", "wait 1", "1", "1");
@@ -155,6 +155,8 @@ public class JobTests
 		Assert.Contains("music: Intro 0.30, effects 0.20", scene.Screen());
 		Assert.Contains("Two energy, social and implant.", scene.Screen());
 		Assert.DoesNotContain("Options,", scene.Screen());
+		Play(scene, "2", "wait 2");
+		Assert.Contains("music: Cyberspace 0.30, effects 0.20", scene.Screen());
 		scene = Play(new Scene(), TitleMenu.Concat(new[] { "2", "wait 0.5" }).ToArray());
 		Assert.Contains("Options,", scene.Screen());
 		Play(scene, "click Close");
