@@ -170,8 +170,7 @@ public class BasicInkExample : MonoBehaviour {
 
 	void InitializeFunctions(){
 		story.ObserveVariable("location", (arg, value) =>{
-			string temp = (string)value;
-			CheckLocation(temp);
+			CheckLocation((string)value);
 		});
 		// The field is set before the roll speed is recomputed, so SetRollSpeed reads the new value.
 		story.ObserveVariable("timed", (arg, value) =>{
@@ -302,7 +301,7 @@ public class BasicInkExample : MonoBehaviour {
 					yield return new WaitForSeconds(rollTime);
 				}
 
-				TextMeshProUGUI storyText = Instantiate(textPrefab) as TextMeshProUGUI;
+				TextMeshProUGUI storyText = Instantiate(textPrefab);
 				storyText.text = line.Trim();
 				storyText.transform.SetParent(textPanel.transform, false);
 
@@ -446,7 +445,7 @@ public class BasicInkExample : MonoBehaviour {
 								}else{
 									psiButton = prefabIndexer.bionicButton;
 								}
-								Button choice = Instantiate(psiButton) as Button;
+								Button choice = Instantiate(psiButton);
 								choice.transform.SetParent(buttonPanel.transform, false);
 								choice.GetComponentInChildren<TextMeshProUGUI>().text = buttonText.Trim();
 								choice.GetComponent<HorizontalLayoutGroup>().childForceExpandHeight = false;
@@ -513,13 +512,13 @@ public class BasicInkExample : MonoBehaviour {
 	}
 
 		void CreateContentView (string text) {
-		TextMeshProUGUI storyText = Instantiate(textPrefab) as TextMeshProUGUI;
+		TextMeshProUGUI storyText = Instantiate(textPrefab);
 		storyText.transform.SetParent(textPanel.transform, false);
 		storyText.text = text;
 	}
 
 		Button CreateChoiceView (string text) {
-		Button choice = Instantiate(buttonPrefab) as Button;
+		Button choice = Instantiate(buttonPrefab);
 		choice.transform.SetParent(buttonPanel.transform, false);
 		choice.GetComponentInChildren<TextMeshProUGUI>().text = text;
 		choice.GetComponent<HorizontalLayoutGroup>().childForceExpandHeight = false;
