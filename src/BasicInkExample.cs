@@ -437,15 +437,15 @@ public class BasicInkExample : MonoBehaviour {
 								}
 							}
 							if(exists == false){
-								Button psiButton;
+								Button abilityPrefab;
 								// The social, environmental and pk tags use the psionic button
 								// prefab; every other tag uses the bionic one.
 								if(temp[0].Trim() == "social" || temp[0].Trim() == "environmental" || temp[0].Trim() == "pk"){
-									psiButton = prefabIndexer.psionicButton;
+									abilityPrefab = prefabIndexer.psionicButton;
 								}else{
-									psiButton = prefabIndexer.bionicButton;
+									abilityPrefab = prefabIndexer.bionicButton;
 								}
-								Button choice = Instantiate(psiButton);
+								Button choice = Instantiate(abilityPrefab);
 								choice.transform.SetParent(buttonPanel.transform, false);
 								choice.GetComponentInChildren<TextMeshProUGUI>().text = buttonText.Trim();
 								choice.GetComponent<HorizontalLayoutGroup>().childForceExpandHeight = false;
